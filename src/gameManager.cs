@@ -178,10 +178,8 @@ public class gameManager : MonoBehaviour
         {
             spawnPiece();
             createPiece();
+            totalPieces++;
         }
-        // Counted even after game over, so the survival count includes the piece that completes
-        // it.
-        totalPieces++;
     }
     public void createPiece()
     {
