@@ -35,13 +35,12 @@ public static class Program
         {
             return false;
         }
-        KeyCode key;
-        appManager menu = Object.FindObjectOfType<appManager>();
         MonoBehaviour script = sceneScript();
+        appManager menu = script as appManager;
         MethodInfo method = script.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
             .FirstOrDefault(m => m.Name == words[0] && m.GetParameters().Length == words.Length - 1
                 && m.GetParameters().All(p => p.ParameterType == typeof(int)));
-        if (words.Length == 1 && Enum.TryParse(words[0], out key) && Enum.IsDefined(key))
+        if (words.Length == 1 && Enum.TryParse(words[0], out KeyCode key) && Enum.IsDefined(key))
         {
             Host.frame(Scenes.frameTime, key);
         }

@@ -461,16 +461,13 @@ namespace UnityEngine
         }
     }
 
+    // Kept only: nothing is drawn.
     public static class Screen
     {
-        public static int width { get; private set; }
-        public static int height { get; private set; }
         public static bool fullScreen { get; set; }
 
         public static void SetResolution(int width, int height, bool fullScreen)
         {
-            Screen.width = width;
-            Screen.height = height;
             Screen.fullScreen = fullScreen;
         }
     }
