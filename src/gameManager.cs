@@ -356,7 +356,7 @@ public class gameManager : MonoBehaviour
         checkForGoal();
         for (int x = 0; x < width; x++)
         {
-            if (grid[x, height - 1] != null)
+            if (!isGameOver && grid[x, height - 1] != null)
             {
                 gameOver(false);
             }
@@ -396,6 +396,7 @@ public class gameManager : MonoBehaviour
         resetCanvas();
         resetScore();
         isGameOver = false;
+        isPaused = false;
         createPiece();
         nextPiece();
     }
@@ -409,11 +410,13 @@ public class gameManager : MonoBehaviour
     {
         lostOverlay.enabled = false;
         winOverlay.enabled = false;
+        pauseOverlay.enabled = false;
     }
     public void resetScore()
     {
         score = 0;
         level = 1;
+        interval = 1;
         totalLines = 0;
         totalPieces = 0;
         elapsedTime = 0;

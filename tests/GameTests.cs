@@ -216,6 +216,9 @@ public class GameTests
         frame();
         Assert.Equal("Lines: 2", game.linesText.text);
         Assert.Equal(2, game.level);
+        // A restart after the level up starts again at the first level's speed.
+        frame(KeyCode.F2);
+        Assert.Equal(1f, game.getInterval());
     }
 
     [Fact]
