@@ -185,7 +185,7 @@ public class gameManager : MonoBehaviour
     {
         // Random.Range with ints excludes 7, so pieces needs at least seven entries; the preview
         // sits outside the board at x 12.
-        forecast = Instantiate(pieces[Random.Range(0, 7)], new Vector3(12, 14, 0), Quaternion.identity) as Transform;
+        forecast = Instantiate(pieces[Random.Range(0, 7)], new Vector3(12, 14, 0), Quaternion.identity);
         listOfCreatedPieces.Add(forecast);
         forecast.gameObject.GetComponent<movement>().enabled = false;
     }
